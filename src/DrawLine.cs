@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds no code of its own.
+/// </summary>
+[ExecuteInEditMode]
+public class DrawLine : MonoBehaviour
+{
+}

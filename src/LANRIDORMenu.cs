@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds no code of its own.
+/// </summary>
+public class LANRIDORMenu : MonoBehaviour {
+    
+
+    	
+}
