@@ -167,15 +167,15 @@ public class MenuManager : MonoBehaviour
     public void btnSoundOnOff()
     {
         bool sound;
-        if (PlayerPrefs.GetInt("pause") == 0)
+        if (PlayerPrefs.GetInt("sound") == 0)
         {
-            PlayerPrefs.SetInt("pause", 1);
+            PlayerPrefs.SetInt("sound", 1);
             sound = true;
             imageSoundButton.sprite = soundEnabled;
         }
         else
         {
-            PlayerPrefs.SetInt("pause", 0);
+            PlayerPrefs.SetInt("sound", 0);
             sound = false;
             imageSoundButton.sprite = soundDisabled;
         }
