@@ -35,7 +35,7 @@ public static class Program
                 case "click": Click(words[1]); break;
                 case "drive": Drive(Number(words[1]), Number(words[2]), words.Length > 3 ? Number(words[3]) : 0); break;
                 case "wait": Engine.Run(Number(words[1])); break;
-                case "show": Show(GameObject.Find("Canvas").transform, ""); break;
+                case "show": Show(); break;
                 default: throw new FormatException();
             }
         }
@@ -67,8 +67,21 @@ public static class Program
         Engine.Frame();
     }
 
-    // Each active object under the canvas with its text, then the taxi and the arrow.
-    static void Show(Transform t, string indent)
+    // Each active object under the canvas with its text, then the taxi, the pickup and the arrow.
+    static void Show()
+    {
+        Print(GameObject.Find("Canvas").transform, "");
+        if (GameController.Instance == null) return;
+        var taxi = GameController.Instance.currentTaxiGo;
+        Console.WriteLine("Taxi " + taxi.name + " at " + taxi.transform.position + " speed " + taxi.GetComponent<RCCCarControllerV2>().speed
+            + " heading " + taxi.transform.rotation.eulerAngles.y.ToString("F0"));
+        var order = GameController.Instance.order;
+        if (order != null && order.pickPoint.gameObject.activeInHierarchy) Console.WriteLine("Pickup point at " + order.pickPoint.position);
+        var arrow = GameManager.Instance.arrow;
+        if (arrow.activeInHierarchy) Console.WriteLine("Arrow heading " + arrow.transform.rotation.eulerAngles.y.ToString("F0"));
+    }
+
+    static void Print(Transform t, string indent)
     {
         if (!t.gameObject.activeSelf) return;
         var line = indent + t.name;
@@ -80,14 +93,6 @@ public static class Program
         if (t.parent != null && t.parent.GetComponent<Map>() != null)
             line += " at " + t.localPosition + " turned " + t.localRotation.eulerAngles.z.ToString("F0");
         Console.WriteLine(line);
-        for (int i = 0; i < t.childCount; i++) Show(t.GetChild(i), indent + "  ");
-        if (indent != "" || GameController.Instance == null) return;
-        var taxi = GameController.Instance.currentTaxiGo;
-        Console.WriteLine("Taxi " + taxi.name + " at " + taxi.transform.position + " speed " + taxi.GetComponent<RCCCarControllerV2>().speed
-            + " heading " + taxi.transform.rotation.eulerAngles.y.ToString("F0"));
-        var order = GameController.Instance.order;
-        if (order != null && order.pickPoint.gameObject.activeInHierarchy) Console.WriteLine("Pickup point at " + order.pickPoint.position);
-        var arrow = GameManager.Instance.arrow;
-        if (arrow.activeInHierarchy) Console.WriteLine("Arrow heading " + arrow.transform.rotation.eulerAngles.y.ToString("F0"));
+        for (int i = 0; i < t.childCount; i++) Print(t.GetChild(i), indent + "  ");
     }
 }
