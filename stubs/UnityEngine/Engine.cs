@@ -92,7 +92,7 @@ namespace UnityEngine
             }
             if (input != null) input();
             Send("Update");
-            foreach (var b in components.OfType<MonoBehaviour>().ToArray()) if (!b.destroyed) b.RunCoroutines();
+            foreach (var b in components.OfType<MonoBehaviour>().ToArray()) b.RunCoroutines();
             foreach (var go in doomed.ToArray()) Kill(go);
             doomed.Clear();
             if (nextScene != null)
@@ -111,7 +111,7 @@ namespace UnityEngine
         static void Send(string message)
         {
             foreach (var b in components.OfType<MonoBehaviour>().ToArray())
-                if (b.started && !b.destroyed && b.isActiveAndEnabled) b.Send(message);
+                if (b.started && b.isActiveAndEnabled) b.Send(message);
         }
 
         static void Kill(GameObject go)
@@ -120,10 +120,10 @@ namespace UnityEngine
             foreach (var t in go.transform.Hierarchy().ToArray())
             {
                 foreach (var c in t.gameObject.components) c.destroyed = true;
-                components.RemoveAll(c => c.destroyed);
                 t.gameObject.destroyed = true;
                 objects.Remove(t.gameObject);
             }
+            components.RemoveAll(c => c.destroyed);
         }
 
         // A body (a non-trigger collider under a Rigidbody) inside an active trigger's box.
@@ -149,14 +149,15 @@ namespace UnityEngine
         internal static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit)
         {
             hit = new RaycastHit();
+            direction = direction.normalized;
             float nearest = float.MaxValue;
             foreach (var c in components.OfType<Collider>().Where(c => !c.isTrigger && c.gameObject.activeInHierarchy))
             {
-                float d = c.Distance(origin, direction.normalized);
+                float d = c.Distance(origin, direction);
                 if (d < nearest)
                 {
                     nearest = d;
-                    hit.point = origin + direction.normalized * d;
+                    hit.point = origin + direction * d;
                 }
             }
             return nearest < float.MaxValue;
