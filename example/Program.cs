@@ -89,6 +89,7 @@ public static class Program
         var image = t.GetComponent<Image>();
         if (text != null) line += ": " + text.text.Replace("\n", " / ");
         if (image != null && t.parent.GetComponent<Bar>() != null) line += " fill " + image.fillAmount.ToString("F2");
+        if (image != null && image.sprite != null) line += " [" + image.sprite.name + "]";
         if (image != null && !image.enabled) line += " (blinked off)";
         if (t.parent != null && t.parent.GetComponent<Map>() != null)
             line += " at " + t.localPosition + " turned " + t.localRotation.eulerAngles.z.ToString("F0");

@@ -149,6 +149,7 @@ public class MenuManager : MonoBehaviour
 
         // New installs get "sound" = 1 above, so the listener starts enabled.
         cameraAudioListener.enabled = (PlayerPrefs.GetInt("sound") == 1) ? true : false;
+        imageSoundButton.sprite = cameraAudioListener.enabled ? soundEnabled : soundDisabled;
     }
 
     /// <summary>

@@ -98,6 +98,7 @@ public class GameTests
         Assert.Equal("SoundOff", Find("btnSound").GetComponent<Image>().sprite.name);
         Program.Boot();
         Assert.False(Find("Main Camera").GetComponent<AudioListener>().enabled);
+        Assert.Equal("SoundOff", Find("btnSound").GetComponent<Image>().sprite.name);
         Round();
         Assert.False(GameManager.Instance.cameraAudioListener.enabled);
     }
