@@ -134,7 +134,7 @@ public class MenuManager : MonoBehaviour
 
             for (int i = 2; i <= LevelMax; i++)
             {
-                GameObject obj = (GameObject)Instantiate(levelButton); // создаем копию кнопки
+                GameObject obj = Instantiate(levelButton); // создаем копию кнопки
                 obj.transform.parent = panelLevels.transform; // устанавливаем основной панелью размещения "Panel_LevelSelect"
                 obj.name = "btnLevel" + i.ToString();
                 obj.GetComponent<LevelButton>().levelNumber = i;

@@ -59,7 +59,7 @@ public class Storage : MonoBehaviour
         Car tx = null;
         for (int i = 0; i < taxiPrefabs.Length; i++)
         {
-            taxis[i] = (GameObject)Instantiate(taxiPrefabs[i], Vector3.zero, Quaternion.identity); // car no upgrade
+            taxis[i] = Instantiate(taxiPrefabs[i], Vector3.zero, Quaternion.identity); // car no upgrade
             // Passing false keeps the prefab's local placement under the preview parent.
             taxis[i].transform.SetParent(previewParent, false);
             taxis[i].SetActive(false);
