@@ -50,7 +50,7 @@ public class Map : MonoBehaviour
             playerIcon.localPosition = new Vector3(point.x * modX - mapSzX / 2, point.z * modY - mapSzY / 2, 0);
             // Map rotation is the negated world yaw shifted by 90 degrees, so a yaw of 0 gives an
             // icon angle of 90.
-            playerIcon.localRotation = Quaternion.AngleAxis(-player.rotation.eulerAngles.y + 90, Vector3.forward);;
+            playerIcon.localRotation = Quaternion.AngleAxis(-player.rotation.eulerAngles.y + 90, Vector3.forward);
         }
         Vector3 pp;
         // Icons show only in the matching state; otherwise they are hidden.
