@@ -36,7 +36,6 @@ public static class Scenes
 
         Btn("btnStart", main, (menu, "btnStart", null));
         menu.imageSoundButton = Btn("btnSound", main, (menu, "btnSoundOnOff", null)).gameObject.AddComponent<Image>();
-        menu.imageSoundButton.sprite = menu.soundEnabled;
         Btn("btnQuit", main, (menu, "btnQuit", null));
         Btn("btnSite", main, (menu, "OpenGameURL", "http://localhost/taxi"));
         menu.btnAddMoney = Btn("btnAddMoney", main, (menu, "GreedIsGood", null)).gameObject;
